@@ -1,0 +1,12 @@
+using System;
+
+namespace Core.Shared
+{
+    /// <summary>
+    /// A marker with no data, for classes or methods.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method)]
+    public class MissingHeaderForaExceptionAttribute : Attribute
+    {
+    }
+}

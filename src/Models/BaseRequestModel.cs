@@ -1,0 +1,11 @@
+/*
+ * Request base class that derives from BaseModel and adds no members.
+ */
+using Microsoft.AspNetCore.Mvc;
+
+namespace Core.Shared.Models;
+
+public class BaseRequestModel : BaseModel
+{
+
+}

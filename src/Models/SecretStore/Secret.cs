@@ -1,0 +1,13 @@
+/*
+ * Tracking record whose constant StoreName serves as the last-resort engine path in
+ * VaultOptions.StoreName.
+ */
+using System.Text.Json.Serialization;
+using Core.Shared.Data.Models;
+
+namespace Core.Shared.Models.SecretStore;
+
+public record Secret(string? traceId) : BaseTrackingRecord(traceId)
+{
+    public const string StoreName = "zenritor-secretstore";
+}
