@@ -49,7 +49,7 @@ namespace Core.Shared
         /// This property is used to store all rules related backend data 1:input, 2:output.
         /// </summary>
         [Newtonsoft.Json.JsonConverter(typeof(EnumNewtonSoftDictionaryConverter<RulesPipelineStateTypes, object>))]
-        [System.Text.Json.Serialization.JsonConverter(typeof(EnumNewtonSoftDictionaryConverter<RulesPipelineStateTypes, object>))]
+        [System.Text.Json.Serialization.JsonConverter(typeof(EnumDictionaryConverter<RulesPipelineStateTypes, object>))]
         public Dictionary<RulesPipelineStateTypes, object>? ExtendedData { get; set; } = new Dictionary<RulesPipelineStateTypes, object>();
 
    

@@ -72,7 +72,6 @@ public abstract class BaseIntegrationEventController<TRequest, TResponse> : Base
 /// </summary>
 [Route("integration-events/[controller]")]
 [DisableDefaultHeaderValidation]
-[SuppressValidation]
 [DisableHeaderTokenCheck]
 public abstract class BaseIntegrationEventController<TRequest> : BaseApiController
     where TRequest : IntegrationEvent
@@ -82,6 +81,7 @@ public abstract class BaseIntegrationEventController<TRequest> : BaseApiControll
     /// </summary>
     [HttpPost]
     [AllowAnonymous]
+    [SuppressValidation]
     public abstract Task ExecuteAsync(TRequest request, CancellationToken cancellationToken = default);
 
     /// <exception cref="OkStatusCodeException"></exception>

@@ -3,6 +3,7 @@ using Core.Shared.Authorization;
 using Core.Shared.Helpers;
 using Core.Shared.Interfaces.StateStore;
 using Core.Shared.Models.StateStore.StateStoreRecords;
+using Core.Shared.Settings;
 
 using Hangfire;
 using Hangfire.Storage;

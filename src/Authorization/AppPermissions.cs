@@ -40,11 +40,11 @@ public static class AppPermissions
         new("Delete State Store", "Delete", "StateStore", IsRoot: true),
         new("View State Store", "View", "StateStore", IsRoot: true),
         new("Create State Store", "Create", "StateStore", IsRoot: true),
-        new("Create State Store", "Update", "StateStore", IsRoot: true),
+        new("Update State Store", "Update", "StateStore", IsRoot: true),
         new("Delete Secret Store", "Delete", "SecretStore", IsRoot: true),
         new("View Secret Store", "View", "SecretStore", IsRoot: true),
         new("Create Secret Store", "Create", "SecretStore", IsRoot: true),
-        new("Create Secret Store", "Update", "SecretStore", IsRoot: true),
+        new("Update Secret Store", "Update", "SecretStore", IsRoot: true),
     };
 
     /// <summary>

@@ -563,12 +563,22 @@ public class ContentMasker: IContentMasker, IScopedService
         }
         else if (node is JsonArray array)
         {
-            // Process all array elements recursively
-            foreach (var item in array.Where(item => item != null))
+            // Scalar items are masked as object values are; the others are processed recursively.
+            for (var i = 0; i < array.Count; i++)
             {
-                // Array scalars are not masked here: only object property values are, so ["a","b"]
-                // stays unchanged at top level.
-                MaskAllJsonProperties(item!, skipProperties);
+                var item = array[i];
+                if (item is JsonValue)
+                {
+                    var stringValue = GetSafeString(item);
+                    if (!string.IsNullOrEmpty(stringValue))
+                    {
+                        array[i] = stringValue.MaskMiddleOfString();
+                    }
+                }
+                else if (item != null)
+                {
+                    MaskAllJsonProperties(item, skipProperties);
+                }
             }
         }
 

@@ -65,7 +65,7 @@ public record BaseRecord
                 // Eğer doğrudan property bulunamazsa, AdditionalData'dan arar
                 var value = AdditionalData.FirstOrDefault(x => x.Key.Equals(property.Name, StringComparison.InvariantCultureIgnoreCase));
 
-                if (!value.Equals(default(KeyValuePair<string, object>)))
+                if (!value.Equals(default(KeyValuePair<string, string>)))
                 {
                     if (property != null && property.CanWrite)
                     {

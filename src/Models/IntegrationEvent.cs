@@ -4,6 +4,7 @@
  * when the instance is built.
  */
 using Core.Shared.Interfaces;
+using Core.Shared.Models.Common;
 
 namespace Core.Shared.Models;
 

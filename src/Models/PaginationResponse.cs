@@ -21,7 +21,7 @@ namespace Core.Shared.Models
 
         public bool HasNextPage => CurrentPage + 1 < TotalPages;
 
-        public bool HasPreviousPage => CurrentPage > 1;
+        public bool HasPreviousPage => CurrentPage > 0;
         public int PageSize { get; set; }
 
         public int TotalCount { get; set; }

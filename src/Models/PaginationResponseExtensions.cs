@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Ardalis.Specification;
 using Core.Shared.Helpers;
-using Core.Shared.Resource;
 
 namespace Core.Shared.Models;
 
@@ -17,9 +16,6 @@ public static class PaginationResponseExtensions {
             throw new ArgumentException("The pageNumber must be greater than zero.");
         }
 
-        // Skip is computed before a zero page size becomes 20, so a zero size always skips
-        // nothing.
-        spec.Query.Skip((pageNumber) * pageSize);
         if (pageSize < 0) {
             throw new ArgumentException("The pageSize must be greater than zero.");
         }
@@ -28,6 +24,8 @@ public static class PaginationResponseExtensions {
             pageSize = 20;
         }
 
+        // Skip is computed once the page size is settled, so a zero size skips whole pages of 20.
+        spec.Query.Skip((pageNumber) * pageSize);
         spec.Query.Take(pageSize);
         // The total is counted from the filters alone, so it is the full match count rather than
         // the page size.
@@ -45,9 +43,6 @@ public static class PaginationResponseExtensions {
             throw new ArgumentException("The pageNumber must be greater than zero.");
         }
 
-        // With pageSize 0 and pageNumber 3, Skip is 0 and Take is 20, so page 3 returns the first
-        // 20 rows.
-        spec.Query.Skip((pageNumber) * pageSize);
         if (pageSize < 0) {
             throw new ArgumentException("The pageSize must be greater than zero.");
         }
@@ -56,6 +51,8 @@ public static class PaginationResponseExtensions {
             pageSize = 20;
         }
 
+        // Skip is computed once the page size is settled, so a zero size skips whole pages of 20.
+        spec.Query.Skip((pageNumber) * pageSize);
         spec.Query.Take(pageSize);
         var count = await repository.CountAsync(new CountSpec<T>(spec), cancellationToken);
         var list = await repository.ListAsync(spec, cancellationToken);

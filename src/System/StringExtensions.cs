@@ -144,10 +144,9 @@ public static class StringExtensions
             // Check if this element should be skipped
             var shouldSkip = skipElementsSet != null && skipElementsSet.Contains(element.Name.LocalName);
 
-            // The outer elements are visited first, so the root is masked and its children are
-            // removed. Skipping only works for elements that are not nested inside an element that
-            // gets masked.
-            if (!shouldSkip && !string.IsNullOrEmpty(element.Value))
+            // Only elements without child elements are masked, so the structure stays and a
+            // skipped element keeps its value wherever it is nested.
+            if (!shouldSkip && !element.HasElements && !string.IsNullOrEmpty(element.Value))
             {
                 element.Value = element.Value.MaskMiddleOfString();
             }

@@ -9,18 +9,18 @@ public class DateOnlyJsonConverter : JsonConverter<DateOnly>
 {
     public override DateOnly Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
     {
-        // Full ISO date-times are accepted first and only their date part is kept.
-        if (reader.TryGetDateTime(out var dateTime))
-        {
-            return DateOnly.FromDateTime(dateTime);
-        }
-
         var stringValue = reader.GetString();
 
         if (stringValue is null)
         {
             // A JSON null becomes default(DateOnly), which is 0001-01-01.
             return default(DateOnly);
+        }
+
+        // Full ISO date-times are accepted and only their date part is kept.
+        if (reader.TryGetDateTime(out var dateTime))
+        {
+            return DateOnly.FromDateTime(dateTime);
         }
 
         // Reads a leading yyyy-MM-dd followed by 'T', whitespace or end of text; for example

@@ -1,3 +1,5 @@
+using Core.Shared.Settings;
+
 namespace Core.Shared.Interfaces.Auth;
 
 /// <summary>

@@ -116,7 +116,7 @@ public interface IStateStore
     /// Get State from the state store
     /// </summary>
     Task<TResult> GetStateAsync<TResult>(string key, bool retryEnabled = true, bool disableMemoryCache = false,
-        CancellationToken ct = default) where TResult : IState;
+        CancellationToken cancellationToken = default) where TResult : IState;
     
     /// <summary>
     /// Get state from a specific state store
@@ -152,7 +152,7 @@ public interface IStateStore
     /// <summary>
     /// Save data to the state store
     /// </summary>
-    Task SaveAsync(string key, object state, bool disableMemoryCache = false, int? ttlInSeconds = null, bool retryEnabled = true);
+    Task SaveAsync(string key, object state, bool disableMemoryCache = false, int? ttlInSeconds = null, bool retryEnabled = true, bool overwrite = false);
     
     /// <summary>
     /// Save data to a specific state store
@@ -174,7 +174,7 @@ public interface IStateStore
     /// <summary>
     /// Save data to the state store
     /// </summary>
-    Task SaveStateAsync<T>(string key, T data, bool disableMemoryCache = false, int? ttlInSeconds = null, bool retryEnabled = true);
+    Task SaveStateAsync<T>(string key, T data, bool disableMemoryCache = false, int? ttlInSeconds = null, bool retryEnabled = true, bool overwrite = false);
     
     /// <summary>
     /// Save data to a specific state store

@@ -3,7 +3,6 @@
  * VaultOptions.StoreName.
  */
 using System.Text.Json.Serialization;
-using Core.Shared.Data.Models;
 
 namespace Core.Shared.Models.SecretStore;
 

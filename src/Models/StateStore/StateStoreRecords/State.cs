@@ -70,7 +70,7 @@ public record JobState : State
     /// The key is id plus "-jobinformation", so id "sync" gives "sync-jobinformation"; the id is
     /// also kept in Id.
     /// </summary>
-    public JobState(string id,bool isDisabled ,string cronExpression) : 
+    public JobState(string id,bool? isDisabled ,string? cronExpression = null) : 
         base(id+"-jobinformation")
     {
         IsDisabled = isDisabled;
@@ -87,8 +87,8 @@ public record JobStateRequest
 {
     public string? Id { get; set; }
     /// <summary>
-    /// Unlike in JobState, IsDisabled here is not nullable and defaults to false.
+    /// Null when the request leaves it out, so the stored flag is kept.
     /// </summary>
-    public bool IsDisabled { get; set; }
+    public bool? IsDisabled { get; set; }
     public string? CronExpression { get; set; }
 }

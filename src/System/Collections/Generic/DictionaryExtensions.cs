@@ -105,9 +105,10 @@ public static class DictionaryExtensions
                     return (T)Enum.Parse(targetType, stringValue, true);
                 }
 
-                // Handle primitive types and basic data types with Convert.ChangeType
+                // Handle primitive types and basic data types with Convert.ChangeType; Guid, which
+                // it cannot convert, goes on to the Parse branch.
                 if (targetType.IsPrimitive || targetType == typeof(DateTime) ||
-                    targetType == typeof(decimal) || targetType == typeof(Guid))
+                    targetType == typeof(decimal))
                 {
                     return (T)Convert.ChangeType(stringValue, targetType, CultureInfo.InvariantCulture);
                 }
