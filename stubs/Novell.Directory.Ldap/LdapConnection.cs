@@ -2,6 +2,7 @@
 // LdapLoginHelper calls, handing the protocol on to System.DirectoryServices.Protocols.
 using System.Net;
 using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using Protocols = System.DirectoryServices.Protocols;
 
 namespace Novell.Directory.Ldap;
@@ -25,10 +26,16 @@ public class LdapConnection : IDisposable
         _connection.SessionOptions.ProtocolVersion = 3;
         _connection.SessionOptions.ReferralChasing = Protocols.ReferralChasingOptions.None;
         _connection.SessionOptions.SecureSocketLayer = SecureSocketLayer;
-        if (UserDefinedServerCertValidationDelegate != null)
+        var validate = UserDefinedServerCertValidationDelegate;
+        if (validate != null)
         {
-            _connection.SessionOptions.VerifyServerCertificate = (_, certificate) =>
-                UserDefinedServerCertValidationDelegate(this, certificate, null, SslPolicyErrors.None);
+            // The delegate gets the platform's verdict on the certificate chain.
+            Run(() => _connection.SessionOptions.VerifyServerCertificate = (_, certificate) =>
+            {
+                using var chain = new X509Chain();
+                var errors = chain.Build(new X509Certificate2(certificate)) ? SslPolicyErrors.None : SslPolicyErrors.RemoteCertificateChainErrors;
+                return validate(this, certificate, chain, errors);
+            });
         }
         return Task.CompletedTask;
     }
