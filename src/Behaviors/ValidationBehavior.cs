@@ -12,12 +12,10 @@ public class ValidationBehavior<TRequest, TResponse>(IEnumerable<IValidator<TReq
 		// With no validators registered, the request goes straight to the handler.
 		if (validators.Any())
 		{
-			var context = new ValidationContext<TRequest>(request);
-
-			// All validators run concurrently on one shared context, and their failures are
-			// combined.
+			// All validators run concurrently, each on its own context, so every failure is
+			// combined once.
 			var validationResults = await Task.WhenAll(
-				validators.Select(v => v.ValidateAsync(context, cancellationToken))
+				validators.Select(v => v.ValidateAsync(new ValidationContext<TRequest>(request), cancellationToken))
 			);
 			
 			var failures = validationResults
