@@ -34,7 +34,10 @@ public record IntegrationEvent
         this.ControllerName = controllerName;
     }
 
-    public override string ToString()
+    /// <summary>
+    /// Sealed, so derived records keep this form instead of a compiler-made ToString.
+    /// </summary>
+    public sealed override string ToString()
     {
         return $"[{ServiceName}]-[{GetType().Name}]";
     }
