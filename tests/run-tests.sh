@@ -13,8 +13,8 @@ fi
 dir=$(mktemp -d)
 trap '[ -f "$dir/pid/samba.pid" ] && kill "$(cat "$dir/pid/samba.pid")" 2>/dev/null; sleep 1; rm -rf "$dir" || true' EXIT
 admin='Adm1n!Pass'
-samba-tool domain provision --realm=CORP.EXAMPLE --domain=CORP --server-role=dc --dns-backend=NONE \
-    --adminpass="$admin" --targetdir="$dir" --host-ip=127.0.0.1 >"$dir/provision.log" 2>&1
+samba-tool domain provision --realm=CORP.EXAMPLE --domain=CORP --server-role=dc --dns-backend=NONE --host-name=dc1 \
+    --option="netbios name = DC1" --adminpass="$admin" --targetdir="$dir" --host-ip=127.0.0.1 >"$dir/provision.log" 2>&1 || { cat "$dir/provision.log"; exit 1; }
 sed -i -e 's/^\tserver services = .*/\tserver services = ldap, cldap, kdc\n\tldap server require strong auth = no\n\tinterfaces = lo\n\tbind interfaces only = yes/' \
     -e "s|^\tlog file = .*|\tlog file = $dir/log.%m\n\tpid directory = $dir/pid|" "$dir/etc/smb.conf"
 mkdir -p "$dir/pid"
