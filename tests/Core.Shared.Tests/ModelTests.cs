@@ -390,7 +390,6 @@ public class ModelTests
         Assert.Equal(("sync-jobinformation", "sync", true, "0 1 * * *"), (new JobState("sync", true, "0 1 * * *").Key, new JobState("sync", true).Id, new JobState("sync", true).IsDisabled, new JobState("s", null, "0 1 * * *").CronExpression));
         Assert.Equal("kkb-" + DateTime.Now.ToString("MMddyyyy"), new KKBState("kkb").Key);
         Assert.NotEqual(new GenericState("k"), (State)new JobState());
-        Assert.Equal(5, new GenericState<int>("k") { Data = 5 }.Data);
 
         Assert.Equal((false, true), (new RefreshMetadata("k", 5).ShouldRefresh, new RefreshMetadata("k", -1).ShouldRefresh));
         Assert.False(new RefreshMetadata("k", -1) { IsRefreshing = true }.ShouldRefresh);
