@@ -6,7 +6,8 @@ using System.Text.RegularExpressions;
 namespace Core.Shared;
 
 /// <summary>
-/// Parsing and naming helpers that never throw on odd input.
+/// Parsing and naming helpers. ParseInt gives 0 for text that is not a whole number; ComputeMD5 and
+/// GetSafeQueueName throw on null.
 /// </summary>
 public static class SafeParser
 {

@@ -18,6 +18,7 @@ public class ErrorResult
     /// <summary>
     /// Null or empty status is left out of the JSON entirely.
     /// </summary>
+    [System.ComponentModel.DefaultValue("")]
     [JsonProperty("status", NullValueHandling = NullValueHandling.Ignore, DefaultValueHandling = DefaultValueHandling.Ignore)]
     public string Status { get; private set; }
 

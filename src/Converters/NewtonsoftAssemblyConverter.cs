@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 namespace Core.Shared.Converters;
 
 /// <summary>
-/// Writes an assembly as its full display name and reads it back through Assembly.LoadFrom.
+/// Writes an assembly as its full display name and reads it back through Assembly.Load.
 /// </summary>
 public sealed class NewtonsoftAssemblyConverter : JsonConverter<Assembly?>
 {
@@ -16,7 +16,7 @@ public sealed class NewtonsoftAssemblyConverter : JsonConverter<Assembly?>
             return null;
         }
         // Any load failure yields null instead of throwing.
-        try { return Assembly.LoadFrom(str); } catch { return null; }
+        try { return Assembly.Load(str); } catch { return null; }
     }
 
     public override void WriteJson(JsonWriter writer, Assembly? value, JsonSerializer serializer)

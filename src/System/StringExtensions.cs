@@ -137,18 +137,17 @@ public static class StringExtensions
         // Create HashSet for skip elements (case insensitive) if provided
         var skipElementsSet = skipElements != null && skipElements.Length > 0 ? new HashSet<string>(skipElements, StringComparer.OrdinalIgnoreCase) : null;
 
-        // Mask text in all elements except those in skip list
-        var allElements = doc.Descendants();
-        foreach (var element in allElements)
+        // Mask every text node, also text beside child elements; text anywhere under a skipped
+        // element stays as it is, as a skipped JSON property keeps its whole subtree.
+        var allTexts = doc.DescendantNodes().OfType<XText>().ToList();
+        foreach (var text in allTexts)
         {
-            // Check if this element should be skipped
-            var shouldSkip = skipElementsSet != null && skipElementsSet.Contains(element.Name.LocalName);
+            // Check if this text lies under an element in the skip list
+            var shouldSkip = skipElementsSet != null && text.Ancestors().Any(a => skipElementsSet.Contains(a.Name.LocalName));
 
-            // Only elements without child elements are masked, so the structure stays and a
-            // skipped element keeps its value wherever it is nested.
-            if (!shouldSkip && !element.HasElements && !string.IsNullOrEmpty(element.Value))
+            if (!shouldSkip && !string.IsNullOrEmpty(text.Value))
             {
-                element.Value = element.Value.MaskMiddleOfString();
+                text.Value = text.Value.MaskMiddleOfString();
             }
         }
 
@@ -172,6 +171,6 @@ public static class StringExtensions
     {
         s = s.ToLower(CultureInfo.GetCultureInfo("en-US"));
         return new string(
-            [.. s.Normalize(NormalizationForm.FormD).Where(c => char.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark)]).Replace('İ', 'i');
+            [.. s.Normalize(NormalizationForm.FormD).Where(c => char.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark)]).Replace('ı', 'i');
     }
 }

@@ -27,9 +27,9 @@ public class LdapConnection : IDisposable
         _connection.SessionOptions.ReferralChasing = Protocols.ReferralChasingOptions.None;
         _connection.SessionOptions.SecureSocketLayer = SecureSocketLayer;
         var validate = UserDefinedServerCertValidationDelegate;
-        if (validate != null)
+        if (validate != null && SecureSocketLayer)
         {
-            // The delegate gets the platform's verdict on the certificate chain.
+            // A certificate check concerns a TLS connection only. The delegate gets the platform's verdict on the certificate chain.
             Run(() => _connection.SessionOptions.VerifyServerCertificate = (_, certificate) =>
             {
                 using var chain = new X509Chain();

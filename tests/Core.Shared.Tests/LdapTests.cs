@@ -42,6 +42,9 @@ public class LdapTests
     {
         Assert.True(await LdapLoginHelper.CheckUserLdapsAsync("alice", AlicePassword, Options()));
         Assert.False(await LdapLoginHelper.CheckUserLdapsAsync("alice", "wrong", Options()));
+        var ignoringCertificates = Options();
+        ignoringCertificates.IgnoreSslCertificateErrors = true;
+        Assert.True(await LdapLoginHelper.CheckUserLdapsAsync("alice", AlicePassword, ignoringCertificates));
 
         var unreachable = Options();
         unreachable.Port = 1;

@@ -52,6 +52,8 @@ public class ContentMaskerTests
         var masked = _masker.MaskAllData("<r><id>12345</id><person><name>John Smith</name></person></r>", isXml: true, skipProperties: ["id"]);
 
         Assert.Equal("<r><id>12345</id><person><name>J********h</name></person></r>", masked.Replace("\n", "").Replace("  ", ""));
+        var mixed = _masker.MaskAllData("<msg><Meta><correlationId>c-778899</correlationId></Meta><note>call me at<phone>5551234</phone>tomorrow</note></msg>", isXml: true, skipProperties: new MaskRequestResponseLoggingAttribute().SkipProperties);
+        Assert.Equal("<msg><Meta><correlationId>c-778899</correlationId></Meta><note>c********t<phone>*#NUMERIC#*</phone>t******w</note></msg>", mixed.Replace("\n", "").Replace("  ", ""));
     }
 
     [Fact]

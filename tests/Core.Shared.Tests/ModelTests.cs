@@ -53,6 +53,7 @@ public class ModelTests
         Assert.Equal(("GONE", "gone", 404, "t1"), (read.Code, read.Message, read.StatusCode, read.TraceId));
         Assert.Equal((null, 0), (ErrorResult.Deserialize("  ").Code, ErrorResult.Deserialize("{bad").StatusCode));
         Assert.Contains("\"status\":\"failed\"", JsonConvert.SerializeObject(new ErrorResult("C", "m").SetStatus("failed")));
+        Assert.DoesNotContain("status\"", JsonConvert.SerializeObject(new ErrorResult("C", "m").SetStatus("")));
     }
 
     [Fact]
@@ -157,9 +158,8 @@ public class ModelTests
 
         var options = new JsonSerializerOptions { Converters = { new AssemblyJsonConverter() } };
         Assert.Equal($"\"{type.Assembly.FullName}\"", JsonSerializer.Serialize(type.Assembly, options));
-        Assert.Null(JsonSerializer.Deserialize<Assembly>(JsonSerializer.Serialize(type.Assembly, options), options));
-        Assert.Equal(type.Assembly, JsonSerializer.Deserialize<Assembly>(JsonSerializer.Serialize(type.Assembly.Location), options));
-        Assert.Equal(type.Assembly, JsonConvert.DeserializeObject<Assembly>(JsonConvert.SerializeObject(type.Assembly.Location), new NewtonsoftAssemblyConverter()));
+        Assert.Equal(type.Assembly, JsonSerializer.Deserialize<Assembly>(JsonSerializer.Serialize(type.Assembly, options), options));
+        Assert.Equal(type.Assembly, JsonConvert.DeserializeObject<Assembly>(JsonConvert.SerializeObject(type.Assembly, new NewtonsoftAssemblyConverter()), new NewtonsoftAssemblyConverter()));
         Assert.Null(JsonSerializer.Deserialize<Type>("\"No.Such.Type\"", new JsonSerializerOptions { Converters = { new SystemTypeJsonConverter() } }));
     }
 
@@ -228,7 +228,7 @@ public class ModelTests
         Assert.Contains("\"Output\":", JsonSerializer.Serialize(state));
         Assert.Contains("\"Output\":", JsonConvert.SerializeObject(state));
         var copy = DeepCopyHelper.DeepCopy(state)!;
-        Assert.Equal(copy.TraceId, state.TraceId);
+        Assert.Equal((copy.TraceId, "ok"), (state.TraceId, copy.GetPipelineOutputData<Output>()!.Result));
         var fromNewtonsoft = JsonConvert.DeserializeObject<RulesPipelineState>(JsonConvert.SerializeObject(state))!;
         Assert.Equal(("ok", true), (fromNewtonsoft.GetPipelineOutputData<Output>()!.Result, fromNewtonsoft.GetPipelineOutputData<Output>()!.Success));
         Assert.Null(fromNewtonsoft.GetPipelineInputData<Output>()!.Result);
@@ -389,6 +389,7 @@ public class ModelTests
 
         Assert.Equal(("sync-jobinformation", "sync", true, "0 1 * * *"), (new JobState("sync", true, "0 1 * * *").Key, new JobState("sync", true).Id, new JobState("sync", true).IsDisabled, new JobState("s", null, "0 1 * * *").CronExpression));
         Assert.Equal("kkb-" + DateTime.Now.ToString("MMddyyyy"), new KKBState("kkb").Key);
+        Assert.Equal("kkb-12182026", JsonConvert.DeserializeObject<KKBState>("{\"Key\":\"kkb-12182026\"}")!.Key);
         Assert.NotEqual(new GenericState("k"), (State)new JobState());
 
         Assert.Equal((false, true), (new RefreshMetadata("k", 5).ShouldRefresh, new RefreshMetadata("k", -1).ShouldRefresh));
@@ -415,6 +416,7 @@ public class ModelTests
         Assert.Equal(("^a\\.b.*.$", ".*"), ("a.b*?".ConvertGlobToRegex(), "".ConvertGlobToRegex()));
         Assert.Equal(("cde", "ab", "abcde", ""), ("abcde".Right(3), "abcde".Left(2), "abcde".Left(9), "abc".Right(0)));
         Assert.Equal(("ISTANBUL CAGLAR", "istanbul çağlar".ToLowerAndNormalize()), ("İstanbul Çağlar".ToUpperAndNormalize(), "istanbul caglar"));
+        Assert.Equal("kirikkale", "Kırıkkale".ToLowerAndNormalize());
         Assert.Equal("a_b_c", "a \t b\nc".ReplaceWhitespace("_").Replace("__", "_").Replace("__", "_"));
         Assert.Equal([new("1", "a"), new Tuple<string, string>("3", "c")], StringOperationHelpers.SeparateTextBySplitChar("a||c", '|'));
         Assert.Equal(("1203", ""), (StringOperationHelpers.ExtractNumeric("TR-001203"), StringOperationHelpers.ExtractNumeric(null)));

@@ -5,8 +5,7 @@ using System.Text.Json.Serialization;
 namespace Core.Shared.Converters.Json;
 
 /// <summary>
-/// Writes the full display name but reads it back as a file path through LoadFrom, so reading fails
-/// and returns null unless the value is a path.
+/// Writes the full display name and reads it back through Assembly.Load.
 /// </summary>
 public sealed class AssemblyJsonConverter : JsonConverter<Assembly?>
 {
@@ -19,7 +18,7 @@ public sealed class AssemblyJsonConverter : JsonConverter<Assembly?>
             return null;
         }
         
-        try { return Assembly.LoadFrom(str); } catch { return null; }
+        try { return Assembly.Load(str); } catch { return null; }
     }
 
     public override void Write(Utf8JsonWriter writer, Assembly? value, JsonSerializerOptions options)

@@ -51,6 +51,9 @@ public record KKBState : State
 {
     
     protected override Type EqualityContract =>typeof(KKBState);
+    public KKBState() : base(string.Empty)
+    {
+    }
     /// <summary>
     /// Appends the local date as MMddyyyy, so key "kkb" becomes "kkb-" plus a two-digit month, a
     /// two-digit day and a four-digit year; each new day gives a new key.

@@ -218,6 +218,11 @@ public static class DictionaryExtensions
                 T? result = jObj.ToObject<T>();
                 return result ?? defaultValue;
             }
+            else if (value is System.Text.Json.JsonElement jsonElement)
+            {
+                // A value read by System.Text.Json is read from its JSON text, as a JObject is.
+                return JsonConvert.DeserializeObject<T>(jsonElement.GetRawText()) ?? defaultValue;
+            }
             else
             {
                 // Unlike the string-key overloads, every value here goes through a JSON round
