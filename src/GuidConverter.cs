@@ -9,9 +9,8 @@ namespace Core.Shared
     {
         public override bool CanConvert(Type objectType)
         {
-            // Also true for object, since a Guid can be assigned to object, so object-typed
-            // members pass through this converter.
-            return objectType.IsAssignableFrom(typeof(Guid));
+            // Guid and Guid? members only; object-typed members keep their own values.
+            return (Nullable.GetUnderlyingType(objectType) ?? objectType) == typeof(Guid);
         }
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue,
@@ -20,8 +19,9 @@ namespace Core.Shared
             try
             {
                 // Any read failure, such as a malformed string, yields Guid.Empty instead of an
-                // exception.
-                return serializer.Deserialize<Guid>(reader);
+                // exception. The value is parsed here, since the serializer would pick this
+                // converter again for Guid.
+                return Guid.Parse(reader.Value?.ToString()!);
             }
             catch
             {
@@ -31,7 +31,7 @@ namespace Core.Shared
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            serializer.Serialize(writer, value);
+            writer.WriteValue(value);
         }
     }
 }

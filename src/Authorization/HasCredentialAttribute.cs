@@ -22,7 +22,8 @@ public class HasCredentialAttribute : AuthorizeAttribute
     }
 
     /// <summary>
-    /// Each key is allowed any value; ("A", "B") gives "HasCredential:A=*;B=*".
+    /// Each key is allowed any value; ("A", "B", "C") gives "HasCredential:A=*;B=*;C=*". Two strings
+    /// pick the key/value constructor above.
     /// </summary>
     public HasCredentialAttribute(params string[] credentialKeys)
     {

@@ -12,7 +12,7 @@ public class EnumDictionaryConverter<TKey, TValue> : JsonConverter<Dictionary<TK
     public override Dictionary<TKey, TValue> Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
     {
         var result = new Dictionary<TKey, TValue>();
-        var jsonObject = JsonDocument.ParseValue(ref reader).RootElement;
+        var jsonObject = JsonElement.ParseValue(ref reader);
 
         foreach (var property in jsonObject.EnumerateObject())
         {

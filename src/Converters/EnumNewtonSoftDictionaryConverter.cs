@@ -14,8 +14,13 @@ public class EnumNewtonSoftDictionaryConverter<TKey, TValue> : JsonConverter whe
         return typeof(Dictionary<TKey, TValue>).IsAssignableFrom(objectType);
     }
 
-    public override object ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer)
+    public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer)
     {
+        if (reader.TokenType == JsonToken.Null)
+        {
+            return null;
+        }
+
         var obj = JObject.Load(reader);
         var dict = new Dictionary<TKey, TValue>();
 

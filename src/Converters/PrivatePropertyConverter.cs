@@ -15,9 +15,8 @@ public class PrivatePropertyConverter : DefaultContractResolver
 
         if (!property.Writable)
         {
-            // The cast assumes the member is a property; a field member that is not writable would
-            // throw here.
-            property.Writable = ((PropertyInfo)member).GetSetMethod(true) != null;
+            // Only a property can have a non-public setter; a read-only field stays not writable.
+            property.Writable = (member as PropertyInfo)?.GetSetMethod(true) != null;
         }
 
         return property;
@@ -30,8 +29,16 @@ public class PrivateSetterConverter<T> : JsonConverter
     public override bool CanConvert(Type objectType) =>
         typeof(T).IsAssignableFrom(objectType);
 
-    public override object ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer)
+    // Writing is left to the serializer's own handling.
+    public override bool CanWrite => false;
+
+    public override object? ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer)
     {
+        if (reader.TokenType == JsonToken.Null)
+        {
+            return null;
+        }
+
         var jObject = Newtonsoft.Json.Linq.JObject.Load(reader);
         
         // An existing instance is filled in place instead of being replaced.

@@ -12,7 +12,7 @@ public static class StringOperationHelpers
         var parts = text.Split(splitChar);
         // Suffixes come from positions in the raw split, so "a,,b" gives ("1","a") and ("3","b"),
         // with gaps where parts were empty.
-        for (short i = 0; i < parts.Length; i++)
+        for (int i = 0; i < parts.Length; i++)
         {
             if (!string.IsNullOrEmpty(parts[i]))
             {

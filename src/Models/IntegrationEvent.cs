@@ -43,8 +43,8 @@ public record IntegrationEvent
     }
 
     public bool SendMessageToDefaultPubSub = true;
-    public Guid IntegrationEventId { get; }
-    public DateTime CreationDate { get; }
+    public Guid IntegrationEventId { get; private set; }
+    public DateTime CreationDate { get; private set; }
 
     public string EnvironmentValue { get; protected set; } = EnvironmentExtension.GetEnvironmentName();
     public string TraceId { get; set; }

@@ -17,9 +17,9 @@ public class KeyValueList<TKey, TValue> : Dictionary<TKey, TValue>
             return string.Empty;
         }
 
-        // Keys and values are percent-encoded and blank ones become empty, so {"a b":"1"} gives
-        // "?a%20b=1".
-        var queryString = string.Join("&", this.Select(kvp => $"{UrlEncode(kvp.Key.ToString()!)}={UrlEncode(kvp.Value.ToString()!)}"));
+        // Keys and values are percent-encoded and blank or null ones become empty, so {"a b":"1"}
+        // gives "?a%20b=1".
+        var queryString = string.Join("&", this.Select(kvp => $"{UrlEncode(kvp.Key.ToString()!)}={UrlEncode(kvp.Value?.ToString()!)}"));
         return "?" + queryString;
     }
 

@@ -28,11 +28,11 @@ public class RawIntegrationEvent<TRequest>
             if (_data != null)
                 return _data;
 
-            // When no value has been assigned, each read decodes DataBase64 as UTF-8 JSON and
-            // deserializes it again, returning a fresh object. Invalid base64 makes
-            // Convert.FromBase64String throw, and an empty or whitespace string gives default.
+            // When no value has been assigned, the first read decodes DataBase64 as UTF-8 JSON and
+            // keeps the result for later reads. Invalid base64 makes Convert.FromBase64String
+            // throw, and an empty or whitespace string gives default.
             if (!string.IsNullOrWhiteSpace(DataBase64))
-                return JsonConvert.DeserializeObject<TRequest>(Encoding.UTF8.GetString(Convert.FromBase64String(DataBase64)));
+                return _data = JsonConvert.DeserializeObject<TRequest>(Encoding.UTF8.GetString(Convert.FromBase64String(DataBase64)));
 
             return default;
         }

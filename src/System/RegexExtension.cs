@@ -50,7 +50,9 @@ public static class RegexExtension
 
             // Replace changes every copy of this token at once, so a later match of the same token
             // finds nothing left to change.
-            text = text.Replace(fullPattern, dateToUse.ToString(dateFormat));
+            // A single letter is marked with '%' so that it is read as a custom format, e.g. "d"
+            // gives the day rather than the short date.
+            text = text.Replace(fullPattern, dateToUse.ToString(dateFormat.Length == 1 ? "%" + dateFormat : dateFormat));
         }
 
         return text;

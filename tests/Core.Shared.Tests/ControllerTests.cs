@@ -4,10 +4,12 @@ using System.Net.Http.Json;
 using System.Text;
 using Asp.Versioning;
 using Core.Shared.API;
+using Core.Shared.Converters;
 using Core.Shared.Exceptions;
 using Core.Shared.Logger;
 using Core.Shared.Models;
 using MediatR;
+using Newtonsoft.Json;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.TestHost;
@@ -194,5 +196,7 @@ public class ControllerTests : IAsyncLifetime
         Assert.Equal(("Testing", EnvironmentExtension.GetServiceName(false)), (placed.EnvironmentValue, placed.ServiceName));
         Assert.Equal($"[{placed.ServiceName}]-[OrderPlaced]", placed.ToString());
         Assert.Equal(("pubsub", "orders", "OrderPlaced"), (named.PubsubName, named.TopicName, named.ControllerName));
+        var received = JsonConvert.DeserializeObject<IntegrationEvent>(JsonConvert.SerializeObject(named), new JsonSerializerSettings { ContractResolver = new PrivatePropertyConverter() })!;
+        Assert.Equal((named.IntegrationEventId, named.CreationDate, "orders"), (received.IntegrationEventId, received.CreationDate, received.TopicName));
     }
 }

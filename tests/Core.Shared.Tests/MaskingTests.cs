@@ -193,7 +193,7 @@ public class HttpClientInspectorTests : IAsyncLifetime
     public async Task A_call_gets_a_trace_id_and_is_logged_once_with_masked_headers()
     {
         using var client = Client();
-        var response = await client.SendAsync(Post("/echo", ("X-Auth-Token", "abcdef123")));
+        var response = await client.SendAsync(Post("/echo", ("X-Auth-Token", "abcdef123"), ("Authorization", "Bearer abcdef123")));
         var pinned = await client.SendAsync(Post("/echo", ("X-TraceId", "mine")));
 
         var (level, input) = _logger.Entries.First();
@@ -202,7 +202,7 @@ public class HttpClientInspectorTests : IAsyncLifetime
         Assert.Equal(("POST", _server.Urls.First() + "/echo", 200, Body, Body), (input.HttpMethod, input.Url, input.StatusCode, input.ServiceRequest, input.ServiceResponse));
         Assert.True(input.ElapsedTime > TimeSpan.Zero && input.ServiceEndTime >= input.ServiceStartTime);
         var sent = Info<Dictionary<string, string>>(input, "ReqHeaders");
-        Assert.Equal(("trace-1", "a*******3"), (sent["X-TraceId"], sent["X-Auth-Token"]));
+        Assert.Equal(("trace-1", "a*******3", "B**************3"), (sent["X-TraceId"], sent["X-Auth-Token"], sent["Authorization"]));
         Assert.Equal("mine", Info<Dictionary<string, string>>(_logger.Entries.Last().Input, "ReqHeaders")["X-TraceId"]);
     }
 

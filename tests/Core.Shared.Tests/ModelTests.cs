@@ -212,6 +212,7 @@ public class ModelTests
     public class Locked
     {
         public string Name { get; private set; } = "";
+        public readonly int Version = 1;
         [JsonConverter(typeof(GuidConverter))]
         public Guid Id { get; set; }
     }
@@ -238,12 +239,18 @@ public class ModelTests
         Assert.Equal(byEnum, JsonSerializer.Deserialize<Dictionary<DataSourceType, int>>(JsonSerializer.Serialize(byEnum, options), options));
         var newtonsoft = new EnumNewtonSoftDictionaryConverter<DataSourceType, int>();
         Assert.Equal(byEnum, JsonConvert.DeserializeObject<Dictionary<DataSourceType, int>>(JsonConvert.SerializeObject(byEnum, newtonsoft), newtonsoft));
+        Assert.Null(JsonConvert.DeserializeObject<Dictionary<DataSourceType, int>>("null", newtonsoft));
 
         Assert.Equal("n", JsonConvert.DeserializeObject<Locked>("{\"Name\":\"n\"}", new JsonSerializerSettings { ContractResolver = new PrivatePropertyConverter() })!.Name);
-        Assert.Equal("n", JsonConvert.DeserializeObject<Hidden>("{\"Name\":\"n\"}", new PrivateSetterConverter<Hidden>())!.Name);
+        var hidden = new PrivateSetterConverter<Hidden>();
+        Assert.Equal("{\"Name\":\"n\"}", JsonConvert.SerializeObject(JsonConvert.DeserializeObject<Hidden>("{\"Name\":\"n\"}", hidden), hidden));
+        Assert.Null(JsonConvert.DeserializeObject<Hidden>("null", hidden));
         Assert.Equal(Guid.Empty, JsonConvert.DeserializeObject<Locked>("{\"Id\":\"not a guid\"}")!.Id);
         var id = Guid.NewGuid();
         Assert.Equal(id, JsonConvert.DeserializeObject<Locked>($"{{\"Id\":\"{id}\"}}")!.Id);
+        var guids = new GuidConverter();
+        Assert.Equal(id, JsonConvert.DeserializeObject<Guid>(JsonConvert.SerializeObject(id, guids), guids));
+        Assert.Equal(5L, JsonConvert.DeserializeObject<Dictionary<string, object>>("{\"n\":5}", guids)!["n"]);
 
         Assert.Equal(["Meta", "token"], new MaskRequestResponseLoggingAttribute(MaskRequestResponseLoggingAttribute.MaskingScopeTypes.RequestOnly, "token", "META").SkipProperties);
     }
@@ -317,7 +324,7 @@ public class ModelTests
         var list = new KeyValueList<string, string> { ["Q"] = "a b&c", ["Page"] = "2" };
 
         Assert.Equal("?Q=a%20b%26c&Page=2", list.ConvertToQueryString());
-        Assert.Equal("", new KeyValueList<string, string>().ConvertToQueryString());
+        Assert.Equal(("", "?a="), (new KeyValueList<string, string>().ConvertToQueryString(), new KeyValueList<string, string?> { ["a"] = null }.ConvertToQueryString()));
         Assert.Equal(list, list.Convert());
         Assert.Equal(("a b&c", 2), (list.GetDataObject<Query>().Q, list.GetDataObject<Query>().Page));
         Assert.Equal(list, new Dictionary<string, string>(list).ToKeyValueList());
@@ -404,6 +411,8 @@ public class ModelTests
         var raw = new RawIntegrationEvent<Query> { DataBase64 = Convert.ToBase64String("{\"Q\":\"x\"}"u8.ToArray()), Topic = "t" };
         Assert.Equal(("x", "[t]-[RawIntegrationEvent`1]"), (raw.Data!.Q, raw.ToString()));
         Assert.Null(new RawIntegrationEvent<Query>().Data);
+        raw.Data.Q = "y";
+        Assert.Equal("y", raw.Data.Q);
     }
 
     [Fact]
@@ -411,6 +420,7 @@ public class ModelTests
     {
         Assert.Equal($"f-{DateTime.Now.AddDays(-1):yyyyMMdd}-{DateTime.Now.AddMonths(1):yyyyMM}-{DateTime.Now.AddYears(2):yyyy}.csv",
             "f-%yyyyMMdd-1d%-%yyyyMM+1M%-%yyyy+2y%.csv".ReplaceDateRegex());
+        Assert.Equal(DateTime.Now.Day.ToString(), "%d%".ReplaceDateRegex());
         Assert.Matches("report_*.csv".ConvertMaskToRegex(), "report_2024.csv");
         Assert.Matches("%yyyyMMdd%_?.txt".ConvertMaskToRegex(), $"{DateTime.Now:yyyyMMdd}_a.txt");
         Assert.Equal(("^a\\.b.*.$", ".*"), ("a.b*?".ConvertGlobToRegex(), "".ConvertGlobToRegex()));

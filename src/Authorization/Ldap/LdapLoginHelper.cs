@@ -29,6 +29,12 @@ public class LdapLoginHelper
                 // Decryption must happen before bind, since the bind sends the password as given.
                 password = CryptoJsCompatDecryptorHelper.Decrypt(password, options.EncryptSecretKey);
             }
+            // An empty password would make an unauthenticated bind, which a directory may accept
+            // without checking any password.
+            if (string.IsNullOrEmpty(password))
+            {
+                return (false, adGroups);
+            }
             using (var connection = new LdapConnection())
             {
                 connection.SecureSocketLayer = options.IsSecure; // Use LDAPS
@@ -163,6 +169,10 @@ public class LdapLoginHelper
             {
                 password = CryptoJsCompatDecryptorHelper.Decrypt(password, options.EncryptSecretKey);
             }
+            if (string.IsNullOrEmpty(password))
+            {
+                return false;
+            }
             using (var connection = new LdapConnection())
             {
                 connection.SecureSocketLayer = options.IsSecure; // Use LDAPS
@@ -231,6 +241,10 @@ public class LdapLoginHelper
             if (options.IsPasswordEncrypt && !string.IsNullOrWhiteSpace(options.EncryptSecretKey))
             {
                 password = CryptoJsCompatDecryptorHelper.Decrypt(password, options.EncryptSecretKey);
+            }
+            if (string.IsNullOrEmpty(password))
+            {
+                return false;
             }
             using (var connection = new LdapConnection())
             {
@@ -324,6 +338,10 @@ public class LdapLoginHelper
             if (options.IsPasswordEncrypt && !string.IsNullOrWhiteSpace(options.EncryptSecretKey))
             {
                 password = CryptoJsCompatDecryptorHelper.Decrypt(password, options.EncryptSecretKey);
+            }
+            if (string.IsNullOrEmpty(password))
+            {
+                return (false, Enumerable.Empty<string>());
             }
             using (var connection = new LdapConnection())
             {

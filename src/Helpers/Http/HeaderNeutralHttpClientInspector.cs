@@ -108,7 +108,7 @@ public class HeaderNeutralHttpClientInspector : DelegatingHandler {
                 logInput.ServiceRequest != null &&
                 logInput.ServiceRequest.Equals("#Content Logging Disabled#",
                     StringComparison.OrdinalIgnoreCase)) {
-                requestContent = await request.Content.ReadAsStringAsync(cancellationToken);
+                requestContent = await request.Content.ReadAsStringAsync(CancellationToken.None);
                 logInput.ServiceRequest = requestContent;
             }
 

@@ -105,6 +105,10 @@ public class HttpClientInspectorHelper {
         return key.Contains("token", StringComparison.OrdinalIgnoreCase) ||
                key.Contains("password", StringComparison.OrdinalIgnoreCase) ||
                key.Contains("secret", StringComparison.OrdinalIgnoreCase) ||
-               key.Contains("credential", StringComparison.OrdinalIgnoreCase);
+               key.Contains("credential", StringComparison.OrdinalIgnoreCase) ||
+               key.Contains("authorization", StringComparison.OrdinalIgnoreCase) ||
+               key.Contains("cookie", StringComparison.OrdinalIgnoreCase) ||
+               key.Contains("api-key", StringComparison.OrdinalIgnoreCase) ||
+               key.Contains("apikey", StringComparison.OrdinalIgnoreCase);
     }
 }
