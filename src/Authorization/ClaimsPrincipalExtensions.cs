@@ -12,7 +12,7 @@ public static class ClaimsPrincipalExtensions
     /// A missing "exp" claim converts to 0, which gives the Unix epoch rather than an error.
     /// </summary>
     public static DateTimeOffset GetExpiration(this ClaimsPrincipal principal) =>
-        DateTimeOffset.FromUnixTimeSeconds(Convert.ToInt64(principal.FindFirstValue("exp")));
+        DateTimeOffset.FromUnixTimeSeconds(Convert.ToInt64(principal.FindFirstValue(AppClaims.Expiration)));
 
     /// <summary>
     /// These null-conditional readers return null for a null principal, while the ones using
@@ -22,10 +22,10 @@ public static class ClaimsPrincipalExtensions
         principal?.FindFirst(ClaimTypes.Name)?.Value;
 
     public static string GetFullName(this ClaimsPrincipal principal) =>
-        principal?.FindFirst("fullName")?.Value;
+        principal?.FindFirst(AppClaims.Fullname)?.Value;
 
     public static string GetImageUrl(this ClaimsPrincipal principal) =>
-        principal.FindFirstValue("image_url");
+        principal.FindFirstValue(AppClaims.ImageUrl);
 
     public static string GetPhoneNumber(this ClaimsPrincipal principal) =>
         principal.FindFirstValue(ClaimTypes.MobilePhone);
@@ -34,7 +34,7 @@ public static class ClaimsPrincipalExtensions
         principal?.FindFirst(ClaimTypes.Surname)?.Value;
 
     public static string GetTenant(this ClaimsPrincipal principal) =>
-        principal.FindFirstValue("tenant");
+        principal.FindFirstValue(AppClaims.Tenant);
 
     public static string GetUserId(this ClaimsPrincipal principal) =>
         principal.FindFirstValue(ClaimTypes.NameIdentifier);

@@ -46,7 +46,7 @@ public class ErrorResultException : CustomException
         errorResult.Code,
         errorResult.Message ?? "An ErrorResult has been occured",
         errorResult.ErrorMessages,
-        (HttpStatusCode)(errorResult.StatusCode == 0 ? 400 : errorResult.StatusCode))
+        errorResult.StatusCode == 0 ? HttpStatusCode.BadRequest : (HttpStatusCode)errorResult.StatusCode)
     {
         ErrorResult = errorResult;
     }

@@ -18,21 +18,21 @@ public static class ContentLoggingHeaderExtensions
 
         // Removed first because Add appends, and a reused client would otherwise collect duplicate
         // values.
-        headers.Remove("D-ContentLoggingTypes");
-        headers.Add("D-ContentLoggingTypes", input.ContentLoggingType.ToString());
+        headers.Remove(AppConstants.ContentLoggingTypes);
+        headers.Add(AppConstants.ContentLoggingTypes, input.ContentLoggingType.ToString());
 
         // Mask headers are replaced only when the new list is non-empty; otherwise a value set by
         // an earlier call stays on the client.
         if (input.MaskExcludeProperties is { Count: > 0 })
         {
-            headers.Remove("D-Log-Mask-Exclude");
-            headers.Add("D-Log-Mask-Exclude", string.Join(";", input.MaskExcludeProperties));
+            headers.Remove(AppConstants.LogMaskExclude);
+            headers.Add(AppConstants.LogMaskExclude, string.Join(";", input.MaskExcludeProperties));
         }
 
         if (input.MaskProperties is { Count: > 0 })
         {
-            headers.Remove("D-Log-Mask-Include");
-            headers.Add("D-Log-Mask-Include", string.Join(";", input.MaskProperties));
+            headers.Remove(AppConstants.LogMaskInclude);
+            headers.Add(AppConstants.LogMaskInclude, string.Join(";", input.MaskProperties));
         }
     }
 }

@@ -42,8 +42,8 @@ public class HeaderNeutralHttpClientInspector : DelegatingHandler {
         var responseContent = string.Empty;
         // An existing X-TraceId is left alone, so a caller can pin its own id; otherwise the trace
         // accessor is required to be set.
-        if (!request.Headers.Contains("X-TraceId")) {
-            request.Headers.Add("X-TraceId", _traceContextAccessor!.GetTraceContext().TraceId!);
+        if (!request.Headers.Contains(AppConstants.HttpTraceIdHeaderKey)) {
+            request.Headers.Add(AppConstants.HttpTraceIdHeaderKey, _traceContextAccessor!.GetTraceContext().TraceId!);
         }
 
         var contentLogging = HttpClientInspectorHelper.GetContentLoggingType(request);
@@ -76,7 +76,7 @@ public class HeaderNeutralHttpClientInspector : DelegatingHandler {
             requestContent = string.Empty;
         }
         else {
-            requestContent = "#Content Logging Disabled#";
+            requestContent = AppConstants.ContentLoggingDisabledText;
         }
 
         var method = request.Method.ToString();
@@ -106,7 +106,7 @@ public class HeaderNeutralHttpClientInspector : DelegatingHandler {
             // so the failure log carries it.
             if (request.Content != null &&
                 logInput.ServiceRequest != null &&
-                logInput.ServiceRequest.Equals("#Content Logging Disabled#",
+                logInput.ServiceRequest.Equals(AppConstants.ContentLoggingDisabledText,
                     StringComparison.OrdinalIgnoreCase)) {
                 requestContent = await request.Content.ReadAsStringAsync(CancellationToken.None);
                 logInput.ServiceRequest = requestContent;
@@ -121,7 +121,7 @@ public class HeaderNeutralHttpClientInspector : DelegatingHandler {
             logInput.Exception = ex;
             // No response exists on an exception, so 502 is recorded as the status; the exception
             // is logged and then rethrown unchanged.
-            logInput.StatusCode = 502;
+            logInput.StatusCode = StatusCodes.Status502BadGateway;
             logInput.Notify = true;
             logInput.NotifyCategory = "HttpClientInspector";
             logInput.AdditionalInfo = new {
@@ -159,7 +159,7 @@ public class HeaderNeutralHttpClientInspector : DelegatingHandler {
                 }
             }
             else {
-                responseContent = "#Content Logging Disabled#";
+                responseContent = AppConstants.ContentLoggingDisabledText;
             }
         }
         else {
@@ -167,7 +167,7 @@ public class HeaderNeutralHttpClientInspector : DelegatingHandler {
                 responseContent = string.Empty;
             }
             else {
-                responseContent = "#Content Logging Disabled#";
+                responseContent = AppConstants.ContentLoggingDisabledText;
             }
         }
 
@@ -176,7 +176,7 @@ public class HeaderNeutralHttpClientInspector : DelegatingHandler {
         // log.
         if (!response.IsSuccessStatusCode && request.Content != null &&
             logInput.ServiceRequest != null &&
-            logInput.ServiceRequest.Equals("#Content Logging Disabled#", StringComparison.OrdinalIgnoreCase)) {
+            logInput.ServiceRequest.Equals(AppConstants.ContentLoggingDisabledText, StringComparison.OrdinalIgnoreCase)) {
             requestContent = await request.Content.ReadAsStringAsync(cancellationToken);
             logInput.ServiceRequest = requestContent;
         }
@@ -185,7 +185,7 @@ public class HeaderNeutralHttpClientInspector : DelegatingHandler {
         // already prevents; kept as a second pass over the placeholder.
         if (!response.IsSuccessStatusCode && response.Content != null &&
             logInput.ServiceResponse != null &&
-            logInput.ServiceResponse.Equals("#Content Logging Disabled#", StringComparison.OrdinalIgnoreCase)) {
+            logInput.ServiceResponse.Equals(AppConstants.ContentLoggingDisabledText, StringComparison.OrdinalIgnoreCase)) {
             responseContent = await response.Content.ReadAsStringAsync(cancellationToken);
         }
 

@@ -17,8 +17,8 @@ public class HttpClientInspectorHelper {
     /// </summary>
     public static ContentLoggingType GetContentLoggingType(HttpRequestMessage request) {
         try {
-            if (request.Headers.Contains("D-ContentLoggingTypes")) {
-                var contentLoggingType = request.Headers.GetValues("D-ContentLoggingTypes").FirstOrDefault();
+            if (request.Headers.Contains(AppConstants.ContentLoggingTypes)) {
+                var contentLoggingType = request.Headers.GetValues(AppConstants.ContentLoggingTypes).FirstOrDefault();
                 if (!string.IsNullOrEmpty(contentLoggingType) &&
                     Enum.TryParse(contentLoggingType, true, out ContentLoggingType result)) {
                     return result;
@@ -37,8 +37,8 @@ public class HttpClientInspectorHelper {
 
     public static string[] GetExludedMaskedProperties(HttpRequestMessage request) {
         try {
-            if (request.Headers.Contains("D-Log-Mask-Exclude")) {
-                var maskedProperties = request.Headers.GetValues("D-Log-Mask-Exclude");
+            if (request.Headers.Contains(AppConstants.LogMaskExclude)) {
+                var maskedProperties = request.Headers.GetValues(AppConstants.LogMaskExclude);
                 if (maskedProperties != null && maskedProperties.Any()) {
                     // Values may be split across several header entries or joined with semicolons;
                     // empty pieces are dropped and the rest trimmed, e.g. "a; b;;c" gives a, b, c.
@@ -57,8 +57,8 @@ public class HttpClientInspectorHelper {
 
     public static string[] GetIncludeMaskedProperties(HttpRequestMessage request) {
         try {
-            if (request.Headers.Contains("D-Log-Mask-Include")) {
-                var maskedProperties = request.Headers.GetValues("D-Log-Mask-Include");
+            if (request.Headers.Contains(AppConstants.LogMaskInclude)) {
+                var maskedProperties = request.Headers.GetValues(AppConstants.LogMaskInclude);
                 if (maskedProperties != null && maskedProperties.Any()) {
                     return maskedProperties.SelectMany(v => v.Split(';', StringSplitOptions.RemoveEmptyEntries))
                         .Select(v => v.Trim())
