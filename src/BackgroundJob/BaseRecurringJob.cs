@@ -79,9 +79,9 @@ namespace Core.Shared.BackgroundJob
             {
                 // The lookup runs synchronously inside a constructor, so a 5-second timeout bounds
                 // how long job construction can block.
-                using var forCancel = new CancellationTokenSource(TimeSpan.FromSeconds(5));
+                using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(5));
                 var jobState = _stateStore
-                    .GetStateAsync<JobState>(_childSchedulerJobNamespace + "-" + _childSchedulerJobName + "-jobinformation", cancellationToken: forCancel.Token)
+                    .GetStateAsync<JobState>(_childSchedulerJobNamespace + "-" + _childSchedulerJobName + "-jobinformation", cancellationToken: timeout.Token)
                     .GetAwaiter()
                     .GetResult();
                 // An invalid stored cron is ignored and the settings cron, or the default, is
@@ -91,7 +91,7 @@ namespace Core.Shared.BackgroundJob
                 // When stored state exists it decides IsDisabled alone, with a missing value
                 // meaning enabled; settings apply only when no state is stored.
                 IsDisabled = jobState.HasData
-                                ? (jobState.IsDisabled.HasValue ? jobState.IsDisabled.Value : false)
+                                ? jobState.IsDisabled ?? false
                                 : options?.IsDisabled ?? false;
             }
             else
@@ -117,18 +117,13 @@ namespace Core.Shared.BackgroundJob
                                 , bool deleteAfterExecution = false
                                 , int retryAttempts = 0)
         {
-            var configuration = serviceProvider.GetRequiredService<IConfiguration>();
-            var recurringJobSettings = serviceProvider.GetRequiredService<IOptionsMonitor<RecurringJobSettings>>();
-            var daprSettings = serviceProvider.GetRequiredService<IOptions<DaprSettings>>();
-            var logger = serviceProvider.GetRequiredService<ILogger>();
+            _configuration = serviceProvider.GetRequiredService<IConfiguration>();
+            _recurringJobSettings = serviceProvider.GetRequiredService<IOptionsMonitor<RecurringJobSettings>>();
+            _daprSettings = serviceProvider.GetRequiredService<IOptions<DaprSettings>>();
+            _logger = serviceProvider.GetRequiredService<ILogger>();
             // GetService rather than GetRequiredService, so a missing state store is allowed and
             // just skips the stored-state lookup.
-            var stateStore = serviceProvider.GetService<IStateStore>();
-            _configuration = configuration;
-            _logger = logger;
-            _recurringJobSettings = recurringJobSettings;
-            _daprSettings = daprSettings;
-            _stateStore = stateStore;
+            _stateStore = serviceProvider.GetService<IStateStore>();
             _serviceProvider = serviceProvider;
             DeleteAfterExecution = deleteAfterExecution;
             RetryAttempts = retryAttempts;
@@ -138,16 +133,11 @@ namespace Core.Shared.BackgroundJob
 
         public BaseRecurringJob(IServiceProvider serviceProvider, BaseRecurringJobOptions options = default)
         {
-            var configuration = serviceProvider.GetRequiredService<IConfiguration>();
-            var recurringJobSettings = serviceProvider.GetRequiredService<IOptionsMonitor<RecurringJobSettings>>();
-            var daprSettings = serviceProvider.GetRequiredService<IOptions<DaprSettings>>();
-            var logger = serviceProvider.GetRequiredService<ILogger>();
-            var stateStore = serviceProvider.GetService<IStateStore>();
-            _configuration = configuration;
-            _logger = logger;
-            _recurringJobSettings = recurringJobSettings;
-            _daprSettings = daprSettings;
-            _stateStore = stateStore;
+            _configuration = serviceProvider.GetRequiredService<IConfiguration>();
+            _recurringJobSettings = serviceProvider.GetRequiredService<IOptionsMonitor<RecurringJobSettings>>();
+            _daprSettings = serviceProvider.GetRequiredService<IOptions<DaprSettings>>();
+            _logger = serviceProvider.GetRequiredService<ILogger>();
+            _stateStore = serviceProvider.GetService<IStateStore>();
             _serviceProvider = serviceProvider;
             if (options == null)
                 options = new BaseRecurringJobOptions("0 0 * * *");

@@ -10,7 +10,7 @@ public class ForbiddenException : CustomException
     public ForbiddenException(string message) : base("FORBIDDEN", message, HttpStatusCode.Forbidden)
     {
     }
-    public ForbiddenException(string code, string message, string? traceI = null) : base(code, message, HttpStatusCode.Forbidden)
+    public ForbiddenException(string code, string message, string? traceId = null) : base(code, message, HttpStatusCode.Forbidden)
     {
     }
 }

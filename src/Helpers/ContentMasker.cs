@@ -175,8 +175,7 @@ public class ContentMasker: IContentMasker, IScopedService
         {
             if (isXml)
             {
-                var xmlMaskedContent = content.MaskAllXmlElements(skipProperties);
-                return xmlMaskedContent;
+                return content.MaskAllXmlElements(skipProperties);
             }
             var jsonNode = JsonNode.Parse(content);
             if (jsonNode != null)
@@ -550,10 +549,10 @@ public class ContentMasker: IContentMasker, IScopedService
             // Apply MaskMiddleOfString to all simple value properties
             foreach (var propertyName in propertiesToProcess)
             {
-                var node2 = obj[propertyName];
-                if (node2 != null)
+                var propertyValue = obj[propertyName];
+                if (propertyValue != null)
                 {
-                    var stringValue = GetSafeString(node2);
+                    var stringValue = GetSafeString(propertyValue);
                     if (!string.IsNullOrEmpty(stringValue))
                     {
                         obj[propertyName] = stringValue.MaskMiddleOfString();
@@ -599,10 +598,7 @@ public class ContentMasker: IContentMasker, IScopedService
             {
                 // Matching is case-insensitive, so "Password" and "PASSWORD" both match
                 // "password".
-                var normalizedKey = property.Key;
-                
-                // Check if this property should be masked
-                if (propertiesToMask.Contains(normalizedKey, StringComparer.OrdinalIgnoreCase))
+                if (propertiesToMask.Contains(property.Key, StringComparer.OrdinalIgnoreCase))
                 {
                     // A matched key is masked as a whole; when its value is an object or array it
                     // becomes the masked text of that JSON rather than being walked.
@@ -618,10 +614,10 @@ public class ContentMasker: IContentMasker, IScopedService
             // Mask the properties that need masking
             foreach (var propertyName in propertiesToMaskFound)
             {
-                var node2 = obj[propertyName];
-                if (node2 != null)
+                var propertyValue = obj[propertyName];
+                if (propertyValue != null)
                 {
-                    var stringValue = GetSafeString(node2);
+                    var stringValue = GetSafeString(propertyValue);
                     if (!string.IsNullOrEmpty(stringValue))
                     {
                         obj[propertyName] = stringValue.MaskMiddleOfString();

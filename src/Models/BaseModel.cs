@@ -27,11 +27,11 @@ public class BaseModel {
 
         foreach (var property in targetProperties) {
             // Check if the current object has a matching property
-            var value = GetType().GetProperty(property.Name);
-            if (value != null) {
+            var sourceProperty = GetType().GetProperty(property.Name);
+            if (sourceProperty != null) {
                 // A same-named property is copied as-is, so a type mismatch or a read-only target
                 // throws.
-                property.SetValue(target, value.GetValue(this));
+                property.SetValue(target, sourceProperty.GetValue(this));
             }
             else {
                 // Check in AdditionalData for missing properties

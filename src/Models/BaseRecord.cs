@@ -108,9 +108,9 @@ public record BaseRecord
                 }
                 else if (targetType == typeof(long))
                 {
-                    if (long.TryParse(value.ToString(), out long intValue))
+                    if (long.TryParse(value.ToString(), out long longValue))
                     {
-                        return intValue;
+                        return longValue;
                     }
                     return null;
                 }

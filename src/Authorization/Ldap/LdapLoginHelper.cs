@@ -19,7 +19,6 @@ public class LdapLoginHelper
     /// </summary>
     public static async Task<(bool Success, List<string> ADGroups)> ValidateAndGetADGroupsAsync(string username ,string password ,LdapOptions options)
     {
-        string ldapBaseDn = options.BaseDN;
         List<string> adGroups = new List<string>();
         try
         {
@@ -62,7 +61,7 @@ public class LdapLoginHelper
                 // "*" would match any account.
                 string userSearchFilter = $"(&(objectClass=user)(sAMAccountName={EscapeLdapFilterValue(username)}))";
                 var searchResults = await connection.SearchAsync(
-                    ldapBaseDn,
+                    options.BaseDN,
                     LdapConnection.ScopeSub,
                     userSearchFilter,
                     new[] { "memberOf" },
@@ -160,8 +159,6 @@ public class LdapLoginHelper
     /// </summary>
     public static async Task<bool> CheckUserLdapsAsync(string username, string password , LdapOptions options)
     {
-        string ldapBaseDn = options.BaseDN;
-
         try
         {
             //decrypt pass word 
@@ -192,7 +189,7 @@ public class LdapLoginHelper
 
                 string userSearchFilter = $"(&(objectClass=user)(sAMAccountName={EscapeLdapFilterValue(username)}))";
                 var searchResults = await connection.SearchAsync(
-                    ldapBaseDn,
+                    options.BaseDN,
                     LdapConnection.ScopeSub,
                     userSearchFilter,
                     new[] { "memberOf" },
@@ -228,13 +225,6 @@ public class LdapLoginHelper
     /// </summary>
     public static async Task<bool> CheckUserLdapsWithGroupAsync(string username, string password, LdapOptions options)
     {
-        string ldapServer = options.Server;
-        string ldapBaseDn = options.BaseDN;
-        int ldapPort = options.Port;
-        string ldapPrefixWithUserName = options.Domain;
-        bool ignoreSslCertificateErrors = options.IgnoreSslCertificateErrors;
-        bool throwException = options.ThrowException;
-        bool isSecure = options.IsSecure;
         try
         {
             //decrypt pass word 
@@ -248,24 +238,24 @@ public class LdapLoginHelper
             }
             using (var connection = new LdapConnection())
             {
-                connection.SecureSocketLayer = isSecure; // Use LDAPS
-                if (ignoreSslCertificateErrors)
+                connection.SecureSocketLayer = options.IsSecure; // Use LDAPS
+                if (options.IgnoreSslCertificateErrors)
                 {
                     connection.UserDefinedServerCertValidationDelegate += (sender, certificate, chain, sslPolicyErrors) =>
                     {
                         return sslPolicyErrors == SslPolicyErrors.None; // Accept only certificates the platform validates
                     };
                 }
-                await connection.ConnectAsync(ldapServer, ldapPort);
+                await connection.ConnectAsync(options.Server, options.Port);
 
-                string userIdentity = ldapPrefixWithUserName + "\\" + username;
+                string userIdentity = options.Domain + "\\" + username;
                 await connection.BindAsync(userIdentity, password);
 
                 Console.WriteLine("LDAP bind succeeded for user" + username);
 
                 string userSearchFilter = $"(&(objectClass=user)(sAMAccountName={EscapeLdapFilterValue(username)}))";
                 var searchResults = await connection.SearchAsync(
-                    ldapBaseDn,
+                    options.BaseDN,
                     LdapConnection.ScopeSub,
                     userSearchFilter,
                     new[] { "memberOf" },
@@ -311,7 +301,7 @@ public class LdapLoginHelper
             Console.WriteLine(ex.StackTrace);
             Console.WriteLine(ex.Message + "An error occurred while checking user {Username}." + username);
 
-            if (throwException)
+            if (options.ThrowException)
             {
                 throw;
             }
@@ -323,13 +313,6 @@ public class LdapLoginHelper
     /// </summary>
     public static async Task<(bool Success, IEnumerable<string> Alloweds)> CheckAndReturnUserLdapsWithGroupAsync(string username, string password, LdapOptions options)
     {
-        string ldapServer = options.Server;
-        string ldapBaseDn = options.BaseDN;
-        int ldapPort = options.Port;
-        string ldapPrefixWithUserName = options.Domain;
-        bool ignoreSslCertificateErrors = options.IgnoreSslCertificateErrors;
-        bool throwException = options.ThrowException;
-        bool isSecure = options.IsSecure;
         try
         {
 
@@ -345,24 +328,24 @@ public class LdapLoginHelper
             }
             using (var connection = new LdapConnection())
             {
-                connection.SecureSocketLayer = isSecure; // Use LDAPS
-                if (ignoreSslCertificateErrors)
+                connection.SecureSocketLayer = options.IsSecure; // Use LDAPS
+                if (options.IgnoreSslCertificateErrors)
                 {
                     connection.UserDefinedServerCertValidationDelegate += (sender, certificate, chain, sslPolicyErrors) =>
                     {
                         return sslPolicyErrors == SslPolicyErrors.None; // Accept only certificates the platform validates
                     };
                 }
-                await connection.ConnectAsync(ldapServer, ldapPort);
+                await connection.ConnectAsync(options.Server, options.Port);
 
-                string userIdentity = ldapPrefixWithUserName + "\\" + username;
+                string userIdentity = options.Domain + "\\" + username;
                 await connection.BindAsync(userIdentity, password);
 
                 Console.WriteLine("LDAP bind succeeded for user" + username);
 
                 string userSearchFilter = $"(&(objectClass=user)(sAMAccountName={EscapeLdapFilterValue(username)}))";
                 var searchResults = await connection.SearchAsync(
-                    ldapBaseDn,
+                    options.BaseDN,
                     LdapConnection.ScopeSub,
                     userSearchFilter,
                     new[] { "memberOf" },
@@ -408,7 +391,7 @@ public class LdapLoginHelper
             Console.WriteLine(ex.StackTrace);
             Console.WriteLine(ex.Message + "An error occurred while checking user {Username}." + username);
 
-            if (throwException)
+            if (options.ThrowException)
             {
                 throw;
             }

@@ -9,46 +9,46 @@ namespace Core.Shared.Converters.Json;
 /// </summary>
 public sealed class ExceptionConverter : JsonConverter<Exception>
 {
-    public override Exception Read(ref Utf8JsonReader r, Type t, JsonSerializerOptions o)
+    public override Exception Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
         => throw new NotSupportedException("Deserializing exceptions is not supported.");
 
-    public override void Write(Utf8JsonWriter w, Exception value, JsonSerializerOptions o)
+    public override void Write(Utf8JsonWriter writer, Exception value, JsonSerializerOptions options)
     {
-        w.WriteStartObject();
-        w.WritePropertyName("actorException");
+        writer.WriteStartObject();
+        writer.WritePropertyName("actorException");
 
-        WriteExceptionObject(w, value);
+        WriteExceptionObject(writer, value);
 
-        w.WriteEndObject();
+        writer.WriteEndObject();
     }
 
     /// <summary>
     /// Only inner exceptions are followed; AggregateException siblings beyond InnerException are
     /// not written.
     /// </summary>
-    private static void WriteExceptionObject(Utf8JsonWriter w, Exception ex)
+    private static void WriteExceptionObject(Utf8JsonWriter writer, Exception ex)
     {
-        w.WriteStartObject();
+        writer.WriteStartObject();
 
-        w.WriteString("type", ex.GetType().FullName);
-        w.WriteString("message", ex.Message);
+        writer.WriteString("type", ex.GetType().FullName);
+        writer.WriteString("message", ex.Message);
 
         if (!string.IsNullOrEmpty(ex.Source))
         {
-            w.WriteString("source", ex.Source);
+            writer.WriteString("source", ex.Source);
         }
 
         if (!string.IsNullOrEmpty(ex.StackTrace))
         {
-            w.WriteString("stackTrace", ex.StackTrace);
+            writer.WriteString("stackTrace", ex.StackTrace);
         }
 
         if (ex.InnerException != null)
         {
-            w.WritePropertyName("inner");
-            WriteExceptionObject(w, ex.InnerException);
+            writer.WritePropertyName("inner");
+            WriteExceptionObject(writer, ex.InnerException);
         }
 
-        w.WriteEndObject();
+        writer.WriteEndObject();
     }
 }
