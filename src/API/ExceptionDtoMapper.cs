@@ -35,11 +35,11 @@ namespace Core.Shared.API
             {
                 // Lookup by full name without an assembly name finds only types in mscorlib or the
                 // calling assembly; others fall back to ApplicationException.
-                var t = System.Type.GetType(dto.Type, throwOnError: false);
+                var exceptionType = System.Type.GetType(dto.Type, throwOnError: false);
                 // Types without a (string) constructor make CreateInstance throw; the catch below
                 // falls back.
-                if (t is not null && typeof(System.Exception).IsAssignableFrom(t))
-                    top = (System.Exception?)System.Activator.CreateInstance(t, dto.Message) ?? new System.ApplicationException(dto.Message);
+                if (exceptionType is not null && typeof(System.Exception).IsAssignableFrom(exceptionType))
+                    top = (System.Exception?)System.Activator.CreateInstance(exceptionType, dto.Message) ?? new System.ApplicationException(dto.Message);
                 else
                     top = new System.ApplicationException(dto.Message);
             }
